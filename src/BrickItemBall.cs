@@ -25,7 +25,8 @@ public class BrickItemBall : GeneralBrick {
 		if(!bUse && coll.gameObject.tag == "ball") {
 			// Damage equal to duration clears the brick in a single hit.
 			this.Hit(this.duration);
-			// bUse is never set here, so each ball contact grants one more ball.
+			// bUse is set on the first contact, so the item grants one ball only.
+			bUse = true;
 			GameDirector.Instance.stage.GetBall();
 		}
 	}

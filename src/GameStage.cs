@@ -1182,8 +1182,8 @@ public class GameStage : MonoBehaviour {
       }
     }
 
-    // Random removals shrink the list to at most four bricks; fewer than five leaves it unchanged.
-    while(brickIds.Count >= 5)
+    // Random removals shrink the list to five bricks; five or fewer leaves it unchanged.
+    while(brickIds.Count > 5)
     {
       brickIds.RemoveAt(UnityEngine.Random.Range(0, brickIds.Count));
     }

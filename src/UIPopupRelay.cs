@@ -112,12 +112,13 @@ public class UIPopupRelay : MonoBehaviour {
 	}
 
     /// <summary>
-    /// Continues at once without charging here; ConsumeCoinForRelay is not called again after the
-    /// purchase.
+    /// The shop closes itself once the balance covers the continue; the coins are taken here as
+    /// OnClickButtonCoin does.
     /// </summary>
     private void OnShopAutoClosed(object sender, System.EventArgs e)
     {
-        this.Close(true);
+        if (GameDirector.Instance.asset.ConsumeCoinForRelay(GameDirector.Instance.stage.countOfBalls))
+            this.Close(true);
 	}
 
 	private bool TryVideoAds()
