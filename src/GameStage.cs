@@ -144,7 +144,8 @@ public class GameStage : MonoBehaviour {
     // stage
     stage = 0;
 
-    // init state
+    // init state; a doubled volley left unused ends with the game
+    _isBallDouble = false;
     countOfBalls = 1;
 
     bShooting = false;

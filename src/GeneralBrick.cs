@@ -75,6 +75,12 @@ public class GeneralBrick : BrickAdjustment {
 	}
 
 	public void Remove() {
+		// out of play at once: the object itself goes at the end of the frame, and a ball bouncing
+		// on in the same step must not hit it again
+		Collider2D col = GetComponent<Collider2D>();
+		if (col != null) {
+			col.enabled = false;
+		}
 		if (TextNotation != null) {
 			Destroy(TextNotation);
 		}

@@ -64,11 +64,48 @@ public class GuideLine {
 	/// Shows the guide; ratio 0..1 is how far the aim lock has come, 1 when locked.
 	/// </summary>
 	public void DrawGuide(float ratio) {
+		drawn = true;
+		if (keeper == null) {
+			keeper = new GameObject("GuideKeeper").AddComponent<GuideKeeper>();
+			keeper.guide = this;
+		}
 		Color color = Color.Lerp(colorFree, colorFixed, ratio);
 		foreach (GameObject dot in dots) {
 			if (dot != null) {
+				dot.SetActive(true);
 				dot.GetComponent<SpriteRenderer>().color = color;
 			}
+		}
+	}
+
+	private bool drawn = false;
+	private GuideKeeper keeper;
+
+	/// <summary>
+	/// Called every frame: the guide is drawn by the drag every frame, so when the drag has ended
+	/// (shot, released or left the area) the dots are hidden.
+	/// </summary>
+	internal void HideWhenNotDrawn() {
+		if (!drawn) {
+			foreach (GameObject dot in dots) {
+				if (dot != null) {
+					dot.SetActive(false);
+				}
+			}
+		}
+		drawn = false;
+	}
+}
+
+/// <summary>
+/// Hides the guide once nobody draws it any more.
+/// </summary>
+public class GuideKeeper : MonoBehaviour {
+	public GuideLine guide;
+
+	void Update() {
+		if (guide != null) {
+			guide.HideWhenNotDrawn();
 		}
 	}
 }

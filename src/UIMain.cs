@@ -149,7 +149,7 @@ public class UIMain : MonoBehaviour {
     void CheckButtonAvailable() {
         _ButtonGift.GetComponent<Button>().interactable = IsGiftAvailable();
         _ButtonStart.GetComponent<Button>().interactable = !GameDirector.Instance.dialogs.IsDlgShowing();
-        _ButtonSkipStart.GetComponent<Button>().interactable = !GameDirector.Instance.dialogs.IsDlgShowing();
+        _ButtonSkipStart.GetComponent<Button>().interactable = !GameDirector.Instance.dialogs.IsDlgShowing() && GameDirector.Instance.asset.IsSkipStageAvailable();
         _ButtonRank.GetComponent<Button>().interactable = !GameDirector.Instance.dialogs.IsDlgShowing() && NativePlugins.Instance.IsAuthenticated();
         _ButtonAchivement.GetComponent<Button>().interactable = !GameDirector.Instance.dialogs.IsDlgShowing() && NativePlugins.Instance.IsAuthenticated();
         _ButtonShop.GetComponent<Button>().interactable = !GameDirector.Instance.dialogs.IsDlgShowing();

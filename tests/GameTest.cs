@@ -33,6 +33,8 @@ public abstract class GameTest : IDisposable
 
     public void Dispose()
     {
+        // Saves run on worker threads and find the data folder when they run: let them land here.
+        System.Threading.Thread.Sleep(150);
         Console.SetOut(stdout);
         Console.SetError(stderr);
         Assert.Equal(0, Debug.exceptionCount);

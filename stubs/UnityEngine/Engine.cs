@@ -50,6 +50,7 @@ namespace UnityEngine
             frameCount = 0;
             fixedAccumulator = 0;
             quitRequested = false;
+            Debug.exceptionCount = 0;
             Time.Reset();
             Input.Reset();
             Physics2D.Reset();

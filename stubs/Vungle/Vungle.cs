@@ -1,7 +1,8 @@
 // Stand-in for the Vungle ads SDK: no video is played and nothing goes over the network. init,
 // loadAd and playAd are logged and answered through the SDK's static events on later frames: an
 // ad becomes playable while Application.internetReachability is reachable, and playing it starts
-// and finishes it as a completed view.
+// and finishes it as a completed view. As the SDK does, the first placement given to init is
+// auto-cached: loaded by itself after init and again after each play.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -18,6 +19,7 @@ public static class Vungle
     private static readonly HashSet<string> placements = new HashSet<string>();
     private static readonly HashSet<string> playable = new HashSet<string>();
     private static bool initialized;
+    private static string autoCached;
 
     static Vungle()
     {
@@ -26,6 +28,7 @@ public static class Vungle
             placements.Clear();
             playable.Clear();
             initialized = false;
+            autoCached = null;
             onInitializeEvent = null;
             adPlayableEvent = null;
             onAdStartedEvent = null;
@@ -52,6 +55,11 @@ public static class Vungle
             if (onInitializeEvent != null)
             {
                 onInitializeEvent();
+            }
+            if (ids.Length > 0 && autoCached == null)
+            {
+                autoCached = ids[0];
+                loadAd(autoCached);
             }
         });
     }
@@ -101,6 +109,10 @@ public static class Vungle
                 if (onAdFinishedEvent != null)
                 {
                     onAdFinishedEvent(placementId, new AdFinishedEventArgs { IsCompletedView = true });
+                }
+                if (placementId == autoCached)
+                {
+                    loadAd(placementId);
                 }
             });
             if (onAdStartedEvent != null)
