@@ -86,8 +86,9 @@ namespace GoogleMobileAds.Api
             Debug.Log("[GoogleMobileAds] " + kind + " " + UnitId + " " + text);
         }
 
-        // Answers on the next frame; a newer request or a Destroy in between silences this one.
-        public void Load(Action loaded, Action<string> failed)
+        // Answers on the next frame through the sender's events as they are subscribed then; a
+        // newer request or a Destroy in between silences this one.
+        public void Load(object sender, Func<EventHandler<EventArgs>> loaded, Func<EventHandler<AdFailedToLoadEventArgs>> failed)
         {
             int request = ++requests;
             bool reachable = Application.internetReachability != NetworkReachability.NotReachable;
@@ -102,11 +103,12 @@ namespace GoogleMobileAds.Api
                 if (reachable)
                 {
                     Loaded = true;
-                    loaded();
+                    Raise(loaded(), sender, "OnAdLoaded", EventArgs.Empty);
                 }
                 else
                 {
-                    failed("Network Error: the internet is not reachable");
+                    string message = "Network Error: the internet is not reachable";
+                    Raise(failed(), sender, "OnAdFailedToLoad: " + message, new AdFailedToLoadEventArgs { Message = message });
                 }
             });
         }
@@ -184,10 +186,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            unit.Load(
-                () => unit.Raise(OnAdLoaded, this, "OnAdLoaded", EventArgs.Empty),
-                message => unit.Raise(OnAdFailedToLoad, this, "OnAdFailedToLoad: " + message,
-                    new AdFailedToLoadEventArgs { Message = message }));
+            unit.Load(this, () => OnAdLoaded, () => OnAdFailedToLoad);
         }
 
         public void Show()
@@ -235,10 +234,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            unit.Load(
-                () => unit.Raise(OnAdLoaded, this, "OnAdLoaded", EventArgs.Empty),
-                message => unit.Raise(OnAdFailedToLoad, this, "OnAdFailedToLoad: " + message,
-                    new AdFailedToLoadEventArgs { Message = message }));
+            unit.Load(this, () => OnAdLoaded, () => OnAdFailedToLoad);
         }
 
         public bool IsLoaded()
@@ -323,10 +319,7 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request, string adUnitId)
         {
             unit.UnitId = adUnitId;
-            unit.Load(
-                () => unit.Raise(OnAdLoaded, this, "OnAdLoaded", EventArgs.Empty),
-                message => unit.Raise(OnAdFailedToLoad, this, "OnAdFailedToLoad: " + message,
-                    new AdFailedToLoadEventArgs { Message = message }));
+            unit.Load(this, () => OnAdLoaded, () => OnAdFailedToLoad);
         }
 
         public bool IsLoaded()

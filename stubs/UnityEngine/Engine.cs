@@ -68,9 +68,9 @@ namespace UnityEngine
 
         private static void RunInitializers(RuntimeInitializeLoadType type)
         {
+            string stubs = typeof(Engine).Assembly.GetName().Name;
             foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
             {
-                string stubs = typeof(Engine).Assembly.GetName().Name;
                 if (asm.IsDynamic || !asm.GetReferencedAssemblies().Any(r => r.Name == stubs)) continue;
                 Type[] types;
                 try { types = asm.GetTypes(); }
@@ -390,11 +390,6 @@ namespace UnityEngine
             coroutines.Add(c);
             Advance(c);
             return c;
-        }
-
-        internal static void StopCoroutines(MonoBehaviour owner)
-        {
-            foreach (Coroutine c in coroutines) if (c.owner == (object)owner) c.done = true;
         }
 
         private static void Advance(Coroutine c)

@@ -18,7 +18,6 @@ namespace UnityEngine
 
         /// <summary>The fixed step inside FixedUpdate, else the frame's scaled time (0 while paused).</summary>
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameDelta * timeScale; } }
-        public static float unscaledDeltaTime { get { return frameDelta; } }
         public static float time { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
 
@@ -42,20 +41,19 @@ namespace UnityEngine
 
     public static class Input
     {
-        private static bool down, up, held;
+        private static bool down, up;
         private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get; set; }
 
         public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
-        public static bool GetMouseButton(int button) { return button == 0 && held; }
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 
         /// <summary>The finger goes down at a screen point for the next frame.</summary>
-        public static void Press(Vector3 screen) { mousePosition = screen; down = true; held = true; }
+        public static void Press(Vector3 screen) { mousePosition = screen; down = true; }
         /// <summary>The finger lifts for the next frame.</summary>
-        public static void Release() { up = true; held = false; }
+        public static void Release() { up = true; }
         /// <summary>A key pressed for the next frame.</summary>
         public static void PressKey(KeyCode key) { keysDown.Add(key); }
 
@@ -69,7 +67,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             EndFrame();
-            held = false;
             mousePosition = Vector3.zero;
         }
     }
@@ -135,7 +132,6 @@ namespace UnityEngine
         public static int exceptionCount { get; internal set; }
 
         public static void Log(object message) { Console.Out.WriteLine(message); }
-        public static void LogWarning(object message) { Console.Out.WriteLine(message); }
         public static void LogError(object message) { Console.Error.WriteLine(message); }
         public static void LogException(Exception e)
         {
@@ -169,7 +165,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5f;
 
         /// <summary>The enabled camera tagged MainCamera.</summary>
@@ -217,9 +212,5 @@ namespace UnityEngine.SceneManagement
         {
             Engine.RequestScene(sceneName);
         }
-
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-
-        public static Scene GetActiveScene() { return new Scene { name = Engine.currentScene }; }
     }
 }

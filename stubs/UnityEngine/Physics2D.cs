@@ -167,7 +167,7 @@ namespace UnityEngine
             {
                 Vector2 closest = col.ClosestPoint(origin);
                 float t;
-                if ((origin - closest).magnitude <= radius + Touch || closest == origin) t = 0;
+                if ((origin - closest).magnitude <= radius + Touch) t = 0;
                 else t = col.Cast(origin, radius, dir);
                 if (t < 0 || t > distance) continue;
                 Vector2 centroid = origin + dir * t;
