@@ -331,7 +331,8 @@ public class GameStage : MonoBehaviour {
 
   public void TutorialProgress(int step)
   {
-    if(GameDirector.Instance.asset.isTutorial)
+    // Step 1 ends the tutorial flag so the next row is random; step 2 still runs after it.
+    if(GameDirector.Instance.asset.isTutorial || _tut_step == 1)
     {
       if(step == 0)
       {

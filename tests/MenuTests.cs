@@ -27,6 +27,11 @@ public class MenuTests : GameTest
         Assert.All(row, b => Assert.Equal(1, b.x));
         Assert.Equal(1, row[1].duration);
         Assert.NotNull(GameObject.Find("obj_tut_hand"));
+
+        // the first shot ends the tutorial; the volley's end reports it
+        Do("drag 0 -2.5 -1 0", "wait 8");
+        Assert.False(Asset.isTutorial);
+        Assert.Equal(1, VoxelBusters.NativePlugins.NPBinding.GameServices.ReportedProgress["achievementTutorial"]);
     }
 
     [Fact]
