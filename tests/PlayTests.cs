@@ -267,6 +267,17 @@ public class PlayTests : GameTest
     }
 
     [Fact]
+    public void BallItemGivesOneBallWhenTwoBallsReachItInOneStep()
+    {
+        GeneralBrick it = RowWith("it_ball");
+        int balls = Stage.countOfBalls;
+        Stage.CreateBall(it.transform.position, Vector2.up);
+        Stage.CreateBall(it.transform.position, Vector2.up);
+        StepUntil(() => !Has(it), 10);
+        Assert.Equal(balls + 1, Stage.countOfBalls);
+    }
+
+    [Fact]
     public void LongPlayKeepsEveryBallInsideTheWallsOutOfTheBricksAndMoving()
     {
         NewGame("balls 20", "genItemETC 1");

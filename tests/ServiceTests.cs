@@ -98,11 +98,11 @@ public class ServiceTests : GameTest
         Do("wait 1", "call UIMain.ClickSnsStar", "call UIMain.ClickGift", "wait 12");
         Do("call UIMain.ClickGame", "wait 1");
         Shoot();
-        // Each change starts its own save thread: twenty at once must not collide.
-        Do(Enumerable.Repeat("call UIGameSettingChange.OnClickButton_ADMINCOIN", 20).ToArray());
+        // Each change starts its own save thread: a hundred at once must not collide.
+        Do(Enumerable.Repeat("call UIGameSettingChange.OnClickButton_ADMINCOIN", 100).ToArray());
         long coins = Asset.CoinRemained;
-        Assert.True(coins > 2050);
-        WaitForSave(d => d._CoinFromAdmin == 2000 && d._MaxStage == 2 && !d._isTutorial && d._isGetRewardFacebook && d._lastGiftRecords > 0);
+        Assert.True(coins > 10050);
+        WaitForSave(d => d._CoinFromAdmin == 10000 && d._MaxStage == 2 && !d._isTutorial && d._isGetRewardFacebook && d._lastGiftRecords > 0);
         Assert.Equal(0, UnityEngine.Debug.exceptionCount);
 
         Player.Boot();
