@@ -179,7 +179,7 @@ public class BallMovement : MonoBehaviour {
 			// A ball returns when it falls below the play area while not in bounce mode, or when
 			// no hit lies ahead and it has left the play area.
 			if(transform.position.y < GameDirector.Instance.playgroundSetting.boundPlayArea.min.y && bTrunOffBounce == false && isBounce == false && direction.y < 0
-				|| (estimatedHit.distance.Equals(Mathf.Infinity) && !GameDirector.Instance.playgroundSetting.boundPlayArea.Contains(transform.position))) {
+				|| (estimatedHit.hit.collider == null && !GameDirector.Instance.playgroundSetting.boundPlayArea.Contains(transform.position))) {
 				BallReturnStart();
 			}
 		} else {

@@ -21,9 +21,9 @@ public class BrickRenderGroup : MonoBehaviour {
 
 		AnimatorStateInfo ai = ani.GetCurrentAnimatorStateInfo(0);
 
-		// Random.Range(float, float) picks a start time anywhere in the clip so that bricks do not
-		// animate in step.
-		float normTime = UnityEngine.Random.Range(0, ai.length);
+		// Random.Range(float, float) picks a normalized start time anywhere in the clip so that
+		// bricks do not animate in step.
+		float normTime = UnityEngine.Random.Range(0, 1.0f);
 
 		ani.Play(ai.fullPathHash, 0, normTime);
 	}

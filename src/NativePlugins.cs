@@ -569,7 +569,7 @@ public class NativePlugins : MonoBehaviour
 	/// call, so each ShowInterstitialAds call answers at most once through this path.
 	/// </summary>
 	IEnumerator DoACTION(){
-		callback ();
+		if (callback != null) callback ();
 		callback = null;
 		yield return null;
 	}
@@ -628,7 +628,7 @@ public class NativePlugins : MonoBehaviour
 	/// Clears the reward callback after calling it, for the same reason as DoACTION.
 	/// </summary>
 	IEnumerator DoActionReward(double amount, string type){
-		callback_reward(amount, type);
+		if (callback_reward != null) callback_reward(amount, type);
 		callback_reward = null;
 		yield return null;
 	}

@@ -164,9 +164,9 @@ public class Roulette : MonoBehaviour
 			if (audio != null && GameDirector.Instance.isSoundON)
 			{
 				audio.Play();
-				// The celebration waits three seconds plus the clip's current playback position
-				// before it is destroyed and the result is handed to Close.
-				time += audio.time;
+				// The celebration waits three seconds plus the clip's length before it is
+				// destroyed and the result is handed to Close.
+				time += audio.clip.length;
 			}
 			yield return new WaitForSeconds(time);
 			UnityEngine.MonoBehaviour.Destroy(CongInitiated);

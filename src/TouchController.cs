@@ -104,9 +104,10 @@ public class TouchController : MonoBehaviour {
             //out test
             if(!GameDirector.Instance.playgroundSetting.boundFullArea.Contains(v))
             {
-                // Leaving the play area cancels the drag, and the later release then fires
-                // nothing.
+                // Leaving the play area cancels the drag and its aim lock, and the later release
+                // then fires nothing.
                 bDragging = false;
+                isGuideFixed = false;
                 return;
             }
             
@@ -220,7 +221,7 @@ public class TouchController : MonoBehaviour {
         }
         else if (Input.GetMouseButtonUp(0))
         {
-            if( GameDirector.Instance.stage.IsReadyToShoot() == false || bDragging == false) return;
+            if( GameDirector.Instance.stage.IsReadyToShoot() == false || bDragging == false) { bDragging = false; return; }
 
             // The 0.01 movement test compares this raw release point with the shooter start, not
             // with the press point.

@@ -316,7 +316,7 @@ public class UIMain : MonoBehaviour {
 				_ButtonAchivement.GetComponent<Button>().transition = Selectable.Transition.ColorTint;
 			}
 			else {
-				_ButtonAchivement.GetComponent<Button>().interactable = true;
+				_ButtonAchivement.GetComponent<Button>().interactable = !GameDirector.Instance.dialogs.IsDlgShowing() && NativePlugins.Instance.IsAuthenticated();
 				_ButtonAchivement.GetComponent<Button>().transition = Selectable.Transition.SpriteSwap;		
 			}
 		}
@@ -327,7 +327,7 @@ public class UIMain : MonoBehaviour {
 				_ButtonRank.GetComponent<Button>().transition = Selectable.Transition.ColorTint;
 			}
 			else {
-				_ButtonRank.GetComponent<Button>().interactable = true;
+				_ButtonRank.GetComponent<Button>().interactable = !GameDirector.Instance.dialogs.IsDlgShowing() && NativePlugins.Instance.IsAuthenticated();
 				_ButtonRank.GetComponent<Button>().transition = Selectable.Transition.SpriteSwap;		
 			}
 		}

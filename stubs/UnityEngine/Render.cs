@@ -149,6 +149,9 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public AudioClip(string name) { this.name = name; }
+
+        /// <summary>Seconds; the placeholder clips are silent and empty.</summary>
+        public float length { get; set; }
     }
 
     public class AudioSource : Behaviour
