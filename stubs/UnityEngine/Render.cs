@@ -150,8 +150,8 @@ namespace UnityEngine
     {
         public AudioClip(string name) { this.name = name; }
 
-        /// <summary>Seconds; the placeholder clips are silent and empty.</summary>
-        public float length { get; set; }
+        /// <summary>Seconds: the placeholder clips are empty.</summary>
+        public float length { get { return 0f; } }
     }
 
     public class AudioSource : Behaviour
