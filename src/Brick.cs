@@ -91,7 +91,7 @@ public class Brick : GeneralBrick {
 
 			// Fraction of the current step still remaining; it fades from the main colour toward
 			// the next one.
-			alpha = ((float)remain / durationBetweenColor) * 1.0f;
+			alpha = (float)remain / durationBetweenColor;
 
 			}
 

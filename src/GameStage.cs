@@ -383,7 +383,7 @@ public class GameStage : MonoBehaviour {
     if(IsEnableRelay)
     {
       IsEnableRelay = false;
-      var dlg = GameDirector.Instance.dialogs.ShowGameDialog("CanvasPopupGameRelay", true) as GameObject;
+      var dlg = GameDirector.Instance.dialogs.ShowGameDialog("CanvasPopupGameRelay", true);
       UIPopupRelay dlgContent = dlg.GetComponent<UIPopupRelay>();
       dlgContent.Closed += OnGameRelayClosed;
     }
@@ -410,7 +410,7 @@ public class GameStage : MonoBehaviour {
 
   void ShowGameEnd()
   {
-    var dlg = GameDirector.Instance.dialogs.ShowGameDialog("CanvasPopupGameEnd", true) as GameObject;
+    var dlg = GameDirector.Instance.dialogs.ShowGameDialog("CanvasPopupGameEnd", true);
     UIPopupEnd dlgContent = dlg.GetComponent<UIPopupEnd>();
     dlgContent.Closed += OnGameEndClosed;
   }
@@ -760,7 +760,7 @@ public class GameStage : MonoBehaviour {
   void NewItemBall(int x, int y)
   {
     Bounds b = GameDirector.Instance.playgroundSetting.getBoundsCell(x, y);
-    var obj = Instantiate(BrickItemBallPrefab, (Vector2)b.center, Quaternion.identity) as GameObject;
+    var obj = Instantiate(BrickItemBallPrefab, (Vector2)b.center, Quaternion.identity);
 
     var brickComponent = obj.GetComponent<GeneralBrick>();
     brickComponent.x = x;
@@ -820,7 +820,7 @@ public class GameStage : MonoBehaviour {
     }
 
 
-    var obj = Instantiate(itemPref, (Vector2)b.center, Quaternion.identity) as GameObject;
+    var obj = Instantiate(itemPref, (Vector2)b.center, Quaternion.identity);
 
     var brickComponent = obj.GetComponent<GeneralBrick>();
     brickComponent.x = x;
@@ -833,11 +833,11 @@ public class GameStage : MonoBehaviour {
     GameObject obj;
     if(BrickPrefabSolo != null)
     {
-      obj = Instantiate(BrickPrefabSolo, position, Quaternion.identity) as GameObject;
+      obj = Instantiate(BrickPrefabSolo, position, Quaternion.identity);
     }
     else
     {
-      obj = Instantiate(BrickPrefabs[brickIdx], position, Quaternion.identity) as GameObject;
+      obj = Instantiate(BrickPrefabs[brickIdx], position, Quaternion.identity);
     }
     
     return obj;
@@ -1044,11 +1044,11 @@ public class GameStage : MonoBehaviour {
     GameObject obj;
     if(BallPrefabSolo != null)
     {
-      obj = Instantiate(BallPrefabSolo, position, Quaternion.identity) as GameObject;
+      obj = Instantiate(BallPrefabSolo, position, Quaternion.identity);
     }
     else
     {
-      obj = Instantiate(BallPrefabs[ballIdx], position, Quaternion.identity) as GameObject;
+      obj = Instantiate(BallPrefabs[ballIdx], position, Quaternion.identity);
     }
     
     if(clipShooting != null)

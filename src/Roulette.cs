@@ -269,7 +269,7 @@ public class Roulette : MonoBehaviour
 				{
 					AnimationEvent newEvent = new AnimationEvent();
 					newEvent.functionName = "OnTick";
-					newEvent.time = (float)i / 360f;
+					newEvent.time = i / 360f;
 					newEvent.intParameter = i;
 					acLoop.AddEvent(newEvent);				
 				}

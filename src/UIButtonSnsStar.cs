@@ -72,8 +72,8 @@ public class UIButtonSnsStar : MonoBehaviour {
     void setImage()
     {
         // Both sprites are loaded from Resources on every call, even though only one is used.
-        Sprite star_sprite = Resources.Load<Sprite>(star_path) as Sprite;
-        Sprite sns_sprite = Resources.Load<Sprite>(sns_path) as Sprite;
+        Sprite star_sprite = Resources.Load<Sprite>(star_path);
+        Sprite sns_sprite = Resources.Load<Sprite>(sns_path);
 
         if (ButtonType == STAR) 
         {
