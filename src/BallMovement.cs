@@ -20,7 +20,7 @@ public class BallMovement : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		SpriteRenderer r = (this).gameObject.GetComponent<SpriteRenderer>();
+		SpriteRenderer r = gameObject.GetComponent<SpriteRenderer>();
 
 		if(r != null) {
 			Bounds bd = r.sprite.bounds;
@@ -53,7 +53,7 @@ public class BallMovement : MonoBehaviour {
 	}
 	void SetBallColor() {
 		Color ballColor = Color.white;
-		SpriteRenderer r = (this).gameObject.GetComponent<SpriteRenderer>();
+		SpriteRenderer r = gameObject.GetComponent<SpriteRenderer>();
 		if(r != null) {
 			// Colour priority: a non-original, non-duplicable ball that still bounces is
 			// orange-ish, without bounce yellow, a bouncing ball magenta, otherwise white.
@@ -75,7 +75,7 @@ public class BallMovement : MonoBehaviour {
 		// Stored in local units, so the world radius is the local value times the x scale.
 		get { return _radius * transform.localScale.x; }
 		set {
-			CircleCollider2D col = base.gameObject.GetComponent<CircleCollider2D>();
+			CircleCollider2D col = gameObject.GetComponent<CircleCollider2D>();
 			if(col != null) {
 				col.radius = GetRelativeRadiusToReal(value);
 			}
@@ -101,13 +101,13 @@ public class BallMovement : MonoBehaviour {
 	}
 
 	void AdjustCurPosition(Vector2 origion, Vector2 direction) {
-		Vector2 curPos = base.gameObject.transform.position;
+		Vector2 curPos = gameObject.transform.position;
 		// Keeps the distance already travelled from the new origin and places the ball that far
 		// along the new direction.
 		float length = (curPos - origin).magnitude;
 
 		Vector2 adjustPosDelta = length * direction;
-		base.gameObject.transform.position = origin + adjustPosDelta;
+		gameObject.transform.position = origin + adjustPosDelta;
 	}
 	public struct HIT {
 		public float distance;

@@ -111,7 +111,6 @@ public class Brick : GeneralBrick {
 			}
 		}
 			
-		int childCount = this.gameObject.transform.childCount;
 		GameObject renderGroup = this.transform.Find("RenderGroup/brick_base").gameObject;
 		SpriteRenderer r = renderGroup.GetComponent<SpriteRenderer>();
 		if(r != null) {

@@ -4,7 +4,7 @@ public class BrickAdjustment : MonoBehaviour {
 	public float relativeRenderRatio = 0.9f;
 
 	protected void Awake() {
-		SpriteRenderer r = base.gameObject.GetComponent<SpriteRenderer>();
+		SpriteRenderer r = gameObject.GetComponent<SpriteRenderer>();
 		if(r != null) {
 			Bounds bd = r.sprite.bounds;
 			float cell = GameDirector.Instance.playgroundSetting.lengthOfCell;

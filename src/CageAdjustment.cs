@@ -10,7 +10,7 @@ public class CageAdjustment : MonoBehaviour {
 	/// </summary>
 	void UpdateSettings() {
 		if(GameDirector.Instance != null && GameDirector.Instance.playgroundSetting != null) {
-			BoxCollider2D col = base.gameObject.GetComponent<BoxCollider2D>();
+			BoxCollider2D col = gameObject.GetComponent<BoxCollider2D>();
 			Bounds bound = GameDirector.Instance.playgroundSetting.boundFullArea;
 			Vector2 boxOffset = bound.center;
 			Vector2 boxSize = new Vector2(1, 1);
@@ -18,7 +18,7 @@ public class CageAdjustment : MonoBehaviour {
 			List<Vector2> points = new List<Vector2>();
 			// The wall side is chosen from the GameObject name; any other name leaves a centred
 			// 1x1 box.
-			switch(base.gameObject.name) {
+			switch(gameObject.name) {
 			case "Cage_left":
 				boxSize.y = bound.size.y;
 				boxOffset.x = bound.min.x - boxSize.x / 2;

@@ -1092,8 +1092,7 @@ public class GameStage : MonoBehaviour {
     // remove all
     foreach(var ball in ballsShooted)
     {
-      var gameObject = ball.Value;
-      Destroy(gameObject);
+      Destroy(ball.Value);
     }
   
     // clear

@@ -102,7 +102,7 @@ public class Roulette : MonoBehaviour
 	{
 		if (CongInitiated != null)
 		{
-			UnityEngine.MonoBehaviour.Destroy(CongInitiated);
+			Destroy(CongInitiated);
 		}
 	}
 
@@ -169,7 +169,7 @@ public class Roulette : MonoBehaviour
 				time += audio.clip.length;
 			}
 			yield return new WaitForSeconds(time);
-			UnityEngine.MonoBehaviour.Destroy(CongInitiated);
+			Destroy(CongInitiated);
 		}
 
 		this.GetComponentInParent<UIGameRoulette>().Close(resultEvent);

@@ -116,13 +116,11 @@ public class UIDialogManager : MonoBehaviour {
         
         GameObject prefabDlg = null;
         
-        int dlgOrder = 0;
         // Prefabs are matched on exact name, and the first match wins.
         for (int i = 0; i < GameDialogs.Length; i++)
         {
             if ( GameDialogs[i].name == canvasDlgName)
             {
-                dlgOrder = i;
                 prefabDlg = GameDialogs[i];
                 break;
             }

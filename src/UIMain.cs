@@ -107,7 +107,7 @@ public class UIMain : MonoBehaviour {
 
         UpdateSkipUI();
         if(!GameDirector.Instance.asset.isShowStarPopup && GameDirector.Instance.asset.MaxStage >= 50) {
-            GameObject obj = GameDirector.Instance.dialogs.ShowGameDialog("CanvasStarDialog", true);
+            GameDirector.Instance.dialogs.ShowGameDialog("CanvasStarDialog", true);
         }
     }
 
@@ -368,14 +368,14 @@ public class UIMain : MonoBehaviour {
     }
 
     void GoToShop() {
-		GameObject obj = GameDirector.Instance.dialogs.ShowGameDialog("CanvasShopDialog", true);
+		GameDirector.Instance.dialogs.ShowGameDialog("CanvasShopDialog", true);
     }
 
 	public void ClickSnsStar() {
 		GameDirector.Instance.PlaySoundButtonClick();
 
 		if(_ButtonSnsStar.GetComponent<UIButtonSnsStar>().ButtonType == _ButtonSnsStar.GetComponent<UIButtonSnsStar>().STAR) {
-			GameObject obj = GameDirector.Instance.dialogs.ShowGameDialog("CanvasStarDialog", true);
+			GameDirector.Instance.dialogs.ShowGameDialog("CanvasStarDialog", true);
 		}
 		else {
             if(NativePlugins.Instance.IsFBShareServiceAvailable()) {
