@@ -187,7 +187,7 @@ public class GameStage : MonoBehaviour {
 
     if(!bItemUsing)
     {
-      GameDirector.Instance.CreatePrefUntil(AllClearPref, new Vector2(0,0), 2.0f);
+      GameDirector.Instance.CreatePrefUntil(AllClearPref, Vector2.zero, 2.0f);
       GameDirector.Instance.asset.EarnClearAllCoin();
     }
     

@@ -162,7 +162,7 @@ public class TouchController : MonoBehaviour {
             // (80 by default) is rotated back onto that limit. For example, 85° with a limit of 10
             // is rotated by 5°. cross.z equals -direction.x, so its sign picks the rotation that
             // turns back toward up.
-            Vector2 dirOrthogonal = new Vector2(0, 1);
+            Vector2 dirOrthogonal = Vector2.up;
             Vector3 cross = Vector3.Cross(dirOrthogonal, direction);
             float dot = Vector3.Angle(dirOrthogonal, direction);
             float degree = 0.0f;

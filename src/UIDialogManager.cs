@@ -129,7 +129,7 @@ public class UIDialogManager : MonoBehaviour {
         if (prefabDlg != null)
         {
             //set new dialog into pool
-            GameObject newDlg = Instantiate(prefabDlg, new Vector2(0,0), Quaternion.identity);
+            GameObject newDlg = Instantiate(prefabDlg, Vector2.zero, Quaternion.identity);
             activeDlgs.Push(newDlg);
             // Each new dialog sorts above the others at 100 per depth, so the third open dialog
             // gets 300. After a close, the next dialog reuses the closed one's order.
