@@ -31,8 +31,8 @@ public class BrickItemDouble : GeneralBrick {
 				this.Hit(0);
 				// Splits at 30 degrees to a randomly chosen side; both balls then become
 				// non-duplicable, so neither can split again.
-				int iLambda = UnityEngine.Random.value <= 0.5f ? -1 : 1;
-				Vector2 dir = Quaternion.Euler(0, 0, iLambda * 30) * m.direction;
+				int side = UnityEngine.Random.value <= 0.5f ? -1 : 1;
+				Vector2 dir = Quaternion.Euler(0, 0, side * 30) * m.direction;
 				GameObject newBall = GameDirector.Instance.stage.CreateBall(m.transform.position, dir);
 				BallMovement nm = newBall.GetComponent<BallMovement>();
 				nm.isOriginal = false;

@@ -30,8 +30,8 @@ public class BrickItemRandom : GeneralBrick {
 			if(m != null) {
 				this.Hit(0);
 				// Random turn strictly inside -89.1 to 89.1 degrees from the current heading.
-				float iLambda = UnityEngine.Random.value * 0.99f * 2 - 0.99f;
-				Vector2 dir = Quaternion.Euler(0, 0, iLambda * 90) * m.direction;
+				float turnRatio = UnityEngine.Random.value * 0.99f * 2 - 0.99f;
+				Vector2 dir = Quaternion.Euler(0, 0, turnRatio * 90) * m.direction;
 				// Restarts the ray at the ball's position so the predicted hit matches the new
 				// heading.
 				m.setMovement(m.transform.position, dir);

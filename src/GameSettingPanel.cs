@@ -139,7 +139,7 @@ public class GameSettingPanel : MonoBehaviour
 	}
 
 // playground setting handler //
-	private void SubmitCell(String arg0)
+	private void SubmitCell(String text)
 	{
 		// float.Parse follows the current culture, so on a system that uses a comma as the decimal
 		// mark "0.5" either throws or reads as 5; a throw is caught and logged and the setting is
@@ -148,7 +148,7 @@ public class GameSettingPanel : MonoBehaviour
 		{
 			// An empty field makes Parse throw, so clearing a field never resets the value to
 			// zero.
-			float value = float.Parse(arg0);
+			float value = float.Parse(text);
 			GameDirector.Instance.playgroundSetting.setLengthOfCell(value);
 		}
 		catch(Exception e)
@@ -159,13 +159,13 @@ public class GameSettingPanel : MonoBehaviour
 		}
 	}
 
-	private void SubmitColumns(String arg0)
+	private void SubmitColumns(String text)
 	{
 		try
 		{
 			// int.Parse rejects decimals such as "7.5" and values beyond the int range, so those
 			// entries are logged and ignored instead of being rounded or clipped.
-			int value = int.Parse(arg0);
+			int value = int.Parse(text);
 			GameDirector.Instance.playgroundSetting.setColumns(value);
 		}
 		catch(Exception e)
@@ -174,11 +174,11 @@ public class GameSettingPanel : MonoBehaviour
 		}
 	}
 
-	private void SubmitRows(String arg0)
+	private void SubmitRows(String text)
 	{
 		try
 		{
-			int value = int.Parse(arg0);
+			int value = int.Parse(text);
 			GameDirector.Instance.playgroundSetting.setRows(value);
 		}
 		catch(Exception e)
@@ -187,11 +187,11 @@ public class GameSettingPanel : MonoBehaviour
 		}
 	}
 
-	private void SubmitLTX(String arg0)
+	private void SubmitLTX(String text)
 	{
 		try
 		{
-			float value = float.Parse(arg0);
+			float value = float.Parse(text);
 			GameDirector.Instance.playgroundSetting.setPositionLeftTopX(value);
 		}
 		catch(Exception e)
@@ -200,11 +200,11 @@ public class GameSettingPanel : MonoBehaviour
 		}
 	}
 
-	private void SubmitLTY(String arg0)
+	private void SubmitLTY(String text)
 	{
 		try
 		{
-			float value = float.Parse(arg0);
+			float value = float.Parse(text);
 			GameDirector.Instance.playgroundSetting.setPositionLeftTopY(value);
 		}
 		catch(Exception e)
@@ -214,11 +214,11 @@ public class GameSettingPanel : MonoBehaviour
 	}
 
 	// stage setting handler //
-	private void SubmitBalls(String arg0)
+	private void SubmitBalls(String text)
 	{
 		try
 		{
-			int value = int.Parse(arg0);
+			int value = int.Parse(text);
 			GameDirector.Instance.stage.setBalls(value);
 		}
 		catch(Exception e)
@@ -227,11 +227,11 @@ public class GameSettingPanel : MonoBehaviour
 		}
 	}
 
-	private void SubmitMinV(String arg0)
+	private void SubmitMinV(String text)
 	{
 		try
 		{
-			float value = float.Parse(arg0);
+			float value = float.Parse(text);
 			// Minimum and maximum speed are sent separately and nothing here checks that the
 			// minimum stays at or below the maximum.
 			GameDirector.Instance.stage.setMinV(value);
@@ -242,11 +242,11 @@ public class GameSettingPanel : MonoBehaviour
 		}
 	}
 
-	private void SubmitMaxV(String arg0)
+	private void SubmitMaxV(String text)
 	{
 		try
 		{
-			float value = float.Parse(arg0);
+			float value = float.Parse(text);
 			GameDirector.Instance.stage.setMaxV(value);
 		}
 		catch(Exception e)
@@ -255,11 +255,11 @@ public class GameSettingPanel : MonoBehaviour
 		}
 	}
 
-	private void SubmitBallRadius(String arg0)
+	private void SubmitBallRadius(String text)
 	{
 		try
 		{
-			float value = float.Parse(arg0);
+			float value = float.Parse(text);
 			GameDirector.Instance.stage.setBallRadius(value);
 		}
 		catch(Exception e)
@@ -268,11 +268,11 @@ public class GameSettingPanel : MonoBehaviour
 		}
 	}
 
-	private void SubmitBrickRadius(String arg0)
+	private void SubmitBrickRadius(String text)
 	{
 		try
 		{
-			float value = float.Parse(arg0);
+			float value = float.Parse(text);
 			GameDirector.Instance.stage.setBrickRadius(value);
 		}
 		catch(Exception e)
@@ -281,11 +281,11 @@ public class GameSettingPanel : MonoBehaviour
 		}
 	}
 
-	private void SubmitInterval(String arg0)
+	private void SubmitInterval(String text)
 	{
 		try
 		{
-			float value = float.Parse(arg0);
+			float value = float.Parse(text);
 			GameDirector.Instance.stage.setShootInterval(value);
 		}
 		catch(Exception e)
@@ -294,11 +294,11 @@ public class GameSettingPanel : MonoBehaviour
 		}
 	}
 
-	private void SubmitStage(String arg0)
+	private void SubmitStage(String text)
 	{
 		try
 		{
-			int value = int.Parse(arg0);
+			int value = int.Parse(text);
 			GameDirector.Instance.stage.setStage(value);
 		}
 		catch(Exception e)
@@ -308,11 +308,11 @@ public class GameSettingPanel : MonoBehaviour
 	}
 
 	// guide setting handler //
-	private void SubmitGuideLength(String arg0)
+	private void SubmitGuideLength(String text)
 	{
 		try
 		{
-			float value = float.Parse(arg0);
+			float value = float.Parse(text);
 			GameDirector.Instance.touchController.setGuideLength(value);
 		}
 		catch(Exception e)
@@ -321,11 +321,11 @@ public class GameSettingPanel : MonoBehaviour
 		}
 	}
 
-	private void SubmitGuideMinAngle(String arg0)
+	private void SubmitGuideMinAngle(String text)
 	{
 		try
 		{
-			float value = float.Parse(arg0);
+			float value = float.Parse(text);
 			GameDirector.Instance.touchController.setGuideMinAngle(value);
 		}
 		catch(Exception e)
@@ -334,11 +334,11 @@ public class GameSettingPanel : MonoBehaviour
 		}
 	}
 
-	private void SubmitGuideBound(String arg0)
+	private void SubmitGuideBound(String text)
 	{
 		try
 		{
-			int value = int.Parse(arg0);
+			int value = int.Parse(text);
 			// The guide bound is read as a whole number, unlike the other guide settings, so an
 			// entry like "2.5" is rejected.
 			GameDirector.Instance.touchController.setGuideBound(value);
@@ -349,11 +349,11 @@ public class GameSettingPanel : MonoBehaviour
 		}
 	}
 
-	private void SubmitGuideSensitive(String arg0)
+	private void SubmitGuideSensitive(String text)
 	{
 		try
 		{
-			float value = float.Parse(arg0);
+			float value = float.Parse(text);
 			GameDirector.Instance.touchController.setGuideSensitive(value);
 		}
 		catch(Exception e)
@@ -363,11 +363,11 @@ public class GameSettingPanel : MonoBehaviour
 	}
 
 	// objects probabiliry handler //
-	private void SubmitProbGenBrick(String arg0)
+	private void SubmitProbGenBrick(String text)
 	{
 		try
 		{
-			float value = float.Parse(arg0);
+			float value = float.Parse(text);
 			// The probabilities are passed on as typed, with no range check here, so any limit on
 			// them has to come from the setter.
 			GameDirector.Instance.stage.setProbGenBrick(value);
@@ -378,11 +378,11 @@ public class GameSettingPanel : MonoBehaviour
 		}
 	}
 
-	private void SubmitProb2xBrick(String arg0)
+	private void SubmitProb2xBrick(String text)
 	{
 		try
 		{
-			float value = float.Parse(arg0);
+			float value = float.Parse(text);
 			GameDirector.Instance.stage.setProb2xBrick(value);
 		}
 		catch(Exception e)
@@ -391,11 +391,11 @@ public class GameSettingPanel : MonoBehaviour
 		}
 	}
 
-	private void SubmitProb15xBrick(String arg0)
+	private void SubmitProb15xBrick(String text)
 	{
 		try
 		{
-			float value = float.Parse(arg0);
+			float value = float.Parse(text);
 			GameDirector.Instance.stage.setProb15xBrick(value);
 		}
 		catch(Exception e)
@@ -404,11 +404,11 @@ public class GameSettingPanel : MonoBehaviour
 		}
 	}
 
-	private void SubmitProbItemBall(String arg0)
+	private void SubmitProbItemBall(String text)
 	{
 		try
 		{
-			float value = float.Parse(arg0);
+			float value = float.Parse(text);
 			// From here on the probabilities are written straight into stage fields instead of
 			// going through a setter, so no setter-side check or follow-up runs for these values.
 			GameDirector.Instance.stage.GEN_ITEMBALL_PROB = value;
@@ -419,11 +419,11 @@ public class GameSettingPanel : MonoBehaviour
 		}
 	}
 
-	private void SubmitProbItemETC(String arg0)
+	private void SubmitProbItemETC(String text)
 	{
 		try
 		{
-			float value = float.Parse(arg0);
+			float value = float.Parse(text);
 			GameDirector.Instance.stage.GEN_ITEMETC_PROB = value;
 		}
 		catch(Exception e)
@@ -432,11 +432,11 @@ public class GameSettingPanel : MonoBehaviour
 		}
 	}
 
-	private void SubmitProbItemBounce(String arg0)
+	private void SubmitProbItemBounce(String text)
 	{
 		try
 		{
-			float value = float.Parse(arg0);
+			float value = float.Parse(text);
 			// The bounce, cross, double, hole and random probabilities are each set on their own,
 			// so nothing here keeps them adding up to any total.
 			GameDirector.Instance.stage.ITEMETC_BOUNCE_PROB = value;
@@ -447,11 +447,11 @@ public class GameSettingPanel : MonoBehaviour
 		}
 	}
 
-	private void SubmitProbItemCross(String arg0)
+	private void SubmitProbItemCross(String text)
 	{
 		try
 		{
-			float value = float.Parse(arg0);
+			float value = float.Parse(text);
 			GameDirector.Instance.stage.ITEMETC_CROSS_PROB = value;
 		}
 		catch(Exception e)
@@ -460,11 +460,11 @@ public class GameSettingPanel : MonoBehaviour
 		}
 	}
 
-	private void SubmitProbItemDouble(String arg0)
+	private void SubmitProbItemDouble(String text)
 	{
 		try
 		{
-			float value = float.Parse(arg0);
+			float value = float.Parse(text);
 			GameDirector.Instance.stage.ITEMETC_DOUBLE_PROB = value;
 		}
 		catch(Exception e)
@@ -473,11 +473,11 @@ public class GameSettingPanel : MonoBehaviour
 		}
 	}
 
-	private void SubmitProbItemHole(String arg0)
+	private void SubmitProbItemHole(String text)
 	{
 		try
 		{
-			float value = float.Parse(arg0);
+			float value = float.Parse(text);
 			GameDirector.Instance.stage.ITEMETC_HOLE_PROB = value;
 		}
 		catch(Exception e)
@@ -486,11 +486,11 @@ public class GameSettingPanel : MonoBehaviour
 		}
 	}
 
-	private void SubmitProbItemRandom(String arg0)
+	private void SubmitProbItemRandom(String text)
 	{
 		try
 		{
-			float value = float.Parse(arg0);
+			float value = float.Parse(text);
 			GameDirector.Instance.stage.ITEMETC_RANDOM_PROB = value;
 		}
 		catch(Exception e)
@@ -499,11 +499,11 @@ public class GameSettingPanel : MonoBehaviour
 		}
 	}
 
-	private void SubmitProbUnknownBrick(String arg0)
+	private void SubmitProbUnknownBrick(String text)
 	{
 		try
 		{
-			float value = float.Parse(arg0);
+			float value = float.Parse(text);
 			GameDirector.Instance.stage.BRICK_UNKNOWN_PROB = value;
 		}
 		catch(Exception e)

@@ -1411,9 +1411,9 @@ public class GameStage : MonoBehaviour {
     radiusOfBrick = val;
 
     // apply to existed bricks
-    GameObject[] balls = GameObject.FindGameObjectsWithTag("brick");
-    foreach (GameObject ball in balls) {
-      Brick b = ball.GetComponent<Brick>();
+    GameObject[] brickObjects = GameObject.FindGameObjectsWithTag("brick");
+    foreach (GameObject brickObject in brickObjects) {
+      Brick b = brickObject.GetComponent<Brick>();
       b.SetRelativeRadiusToReal(radiusOfBrick);
     }
   }

@@ -560,7 +560,7 @@ public class NativePlugins : MonoBehaviour
 	{
 		Debug.Log ("InterstitialOnAdFailedToLoad event received.");
 		if (callback != null) {
-			Enqueue (DoACTION ());
+			Enqueue (DoAction ());
 		}
 	}
 
@@ -568,7 +568,7 @@ public class NativePlugins : MonoBehaviour
 	/// Clears the callback after calling it. A later closed or failed event then has nothing to
 	/// call, so each ShowInterstitialAds call answers at most once through this path.
 	/// </summary>
-	IEnumerator DoACTION(){
+	IEnumerator DoAction(){
 		if (callback != null) callback ();
 		callback = null;
 		yield return null;
@@ -589,7 +589,7 @@ public class NativePlugins : MonoBehaviour
 		LoadInterstitialAds();
 
 		if (callback != null) {
-			Enqueue (DoACTION ());
+			Enqueue (DoAction ());
 		}
 	}
 
@@ -625,7 +625,7 @@ public class NativePlugins : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Clears the reward callback after calling it, for the same reason as DoACTION.
+	/// Clears the reward callback after calling it, for the same reason as DoAction.
 	/// </summary>
 	IEnumerator DoActionReward(double amount, string type){
 		if (callback_reward != null) callback_reward(amount, type);

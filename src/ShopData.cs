@@ -21,20 +21,20 @@ class ShopData : MonoBehaviour
 
 
         //스크롤할 컨텐츠 길이를 아이템 갯수에 따라서 길이 조정
-        Transform tST = transform.Find("Scroll View/Viewport/Content");
-        RectTransform sizeTR = tST.GetComponent<RectTransform>();
+        Transform content = transform.Find("Scroll View/Viewport/Content");
+        RectTransform contentRect = content.GetComponent<RectTransform>();
         // Content height grows 160 per item, matching the row spacing below; three items give 480.
         // Width 0 leaves the width to the anchors.
-        sizeTR.sizeDelta = new Vector2(0, 160 * items.Count);
+        contentRect.sizeDelta = new Vector2(0, 160 * items.Count);
 
-        int iSY = 360;
+        int startY = 360;
         GameObject prefab = Resources.Load("ui/ShopItem") as GameObject;
 
         //아이템 수 만큼 아이템을 추가함.
         for (int i = 0; i < items.Count; ++i)
         {
             // Rows step down 160 from y 360, so items 0, 1 and 2 land at 360, 200 and 40.
-            GameObject Obj = Instantiate(prefab, new Vector2(110, (i * 160 * -1 + iSY)), Quaternion.identity);
+            GameObject Obj = Instantiate(prefab, new Vector2(110, (i * 160 * -1 + startY)), Quaternion.identity);
             Obj.name = "ButtonItem" + (i + 1).ToString();
 
             Obj.transform.parent = transform.Find("Scroll View/Viewport/Content");

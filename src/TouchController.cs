@@ -164,11 +164,11 @@ public class TouchController : MonoBehaviour {
             // turns back toward up.
             Vector2 dirOrthogonal = Vector2.up;
             Vector3 cross = Vector3.Cross(dirOrthogonal, direction);
-            float dot = Vector3.Angle(dirOrthogonal, direction);
+            float angle = Vector3.Angle(dirOrthogonal, direction);
             float degree = 0.0f;
-            if (dot > 90 - angleOfShootLimit)
+            if (angle > 90 - angleOfShootLimit)
             {
-                degree = dot - (90 - angleOfShootLimit);
+                degree = angle - (90 - angleOfShootLimit);
                 if (cross.z >= 0)
                 {
                     direction = Quaternion.AngleAxis(degree, Vector3.back) * direction;
